@@ -106,6 +106,7 @@ namespace TF2MedicMod
             {
                 networkIdentity = healCrossTrail.AddComponent<NetworkIdentity>();
             }
+            healCrossTrail.AddComponent<TrailMovementTracker>().particleSys = healCrossTrail.GetComponent<ParticleSystem>();
 
             PrefabAPI.RegisterNetworkPrefab(healCrossTrail);
         }
@@ -126,6 +127,7 @@ namespace TF2MedicMod
         }
         private void SetupNetworkMessages()
         {
+            NetworkingAPI.RegisterMessageType<Content.NetworkStuff.SyncBeamStuff>();
         }
 
         //Material overlay for Uber

@@ -35,6 +35,7 @@ namespace TF2MedicMod.Content.Controllers
 
         private void Start()
         {
+            this.medicBody = base.GetComponent<CharacterBody>();
         }
 
         [ClientRpc]
@@ -110,6 +111,7 @@ namespace TF2MedicMod.Content.Controllers
             // Ownership is assigned before the object is spawned on the network.
             spawnedObject.GetComponent<GenericOwnership>().ownerObject = this.gameObject;
             NetworkServer.Spawn(spawnedObject);
+            this.projectileShield = spawnedObject;
 
             spawnedObject.GetComponent<MedicShieldNetworkController>().RpcPosition(this.gameObject); //done for the sheer heck of it
             return spawnedObject;

@@ -38,6 +38,8 @@ namespace TF2MedicMod.Content.NetworkStuff
         {
 
             this.playerId = reader.ReadNetworkId();
+            this.healbeamOwner = reader.ReadGameObject().GetComponent<CharacterBody>();
+            this.healbeamTarget = reader.ReadGameObject().GetComponent<HurtBox>();
         }
 
         /// <summary>
