@@ -21,23 +21,24 @@ var master = new GameObject("MedicMaster").AddComponent<CharacterMaster>();
 master.bodyPrefab = survivor.bodyPrefab;
 var medic = master.SpawnBody(Vector3.zero, Quaternion.identity);
 var commando = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody");
-CharacterBody Spawn(TeamIndex team, Vector3 position)
+CharacterBody Spawn(string name, TeamIndex team, Vector3 position)
 {
     var body = Object.Instantiate(commando, position, Quaternion.identity).GetComponent<CharacterBody>();
+    body.gameObject.name = name;
     body.teamComponent.teamIndex = team;
     return body;
 }
-var ally = Spawn(TeamIndex.Player, new Vector3(0, 0, 10));
-var enemy = Spawn(TeamIndex.Monster, new Vector3(20, 0, 0));
+var ally = Spawn("Ally", TeamIndex.Player, new Vector3(0, 0, 10));
+var enemy = Spawn("Enemy", TeamIndex.Monster, new Vector3(20, 0, 0));
 var input = medic.inputBank;
-Console.WriteLine($"Spawned {medic.name}, {ally.name} (ally), {enemy.name} (enemy)");
+Console.WriteLine($"Spawned {medic.gameObject.name} through a CharacterMaster, an ally and an enemy");
 
 string Buffs(CharacterBody b) => string.Join(" ", ContentManager.buffDefs.Where(b.HasBuff).Select(d => d.name + (d.canStack ? "x" + b.GetBuffCount(d) : "")));
 void Show(string label, CharacterBody b) => Console.WriteLine($"  {label,-7} health {b.healthComponent.health:0.#}/{b.healthComponent.fullHealth:0} barrier {b.healthComponent.barrier:0.#} regen {b.regen:0.##}/s [{Buffs(b)}]");
 void Charge() => Console.WriteLine($"  charge {medic.skillLocator.special.stock}");
 void Aim(CharacterBody target) => input.aimDirection = (target.corePosition - input.aimOrigin).normalized;
 void Hit(CharacterBody victim, float damage) => victim.healthComponent.TakeDamage(new DamageInfo { damage = damage, attacker = enemy.gameObject, position = victim.corePosition });
-string Target() => medic.GetComponent<PatientTracker>().GetTrackingTarget() is HurtBox h && h ? h.healthComponent.name : "none";
+string Target() => medic.GetComponent<PatientTracker>().GetTrackingTarget() is HurtBox h && h ? h.healthComponent.gameObject.name : "none";
 
 Console.WriteLine("-- passives");
 Engine.Step(1);

@@ -192,7 +192,6 @@ namespace RoR2
         public byte a;
         public static TeamMask all => new TeamMask { a = 7 };
         public bool HasTeam(TeamIndex teamIndex) => teamIndex >= 0 && (a & (1 << (int)teamIndex)) != 0;
-        public void AddTeam(TeamIndex teamIndex) => a |= (byte)(1 << (int)teamIndex);
     }
 
     public class TeamComponent : MonoBehaviour
@@ -343,7 +342,7 @@ namespace RoR2
     }
 
     [Flags]
-    public enum DamageType : uint { Generic = 0, NonLethal = 1, BypassArmor = 2 }
+    public enum DamageType : uint { Generic = 0 }
     public enum DamageColorIndex { Default, Poison, Bleed, Heal, CritHeal, DeathMark }
     public struct ProcChainMask { public uint mask; }
 

@@ -190,7 +190,6 @@ namespace RoR2
     public class GenericSkill : MonoBehaviour
     {
         public SkillFamily _skillFamily;
-        public SkillFamily skillFamily => _skillFamily;
         public SkillDef skillDef => _skillFamily && _skillFamily.variants.Length > 0 ? _skillFamily.variants[_skillFamily.defaultVariantIndex].skillDef : null;
         public int stock { get; set; }
         public int maxStock => skillDef ? skillDef.baseMaxStock : 1;

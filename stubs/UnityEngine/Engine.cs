@@ -45,7 +45,6 @@ namespace UnityEngine
         public static float fixedDeltaTime = 0.02f;
         public static float deltaTime => fixedDeltaTime;
         public static float fixedTime;
-        public static float time => fixedTime;
     }
 
     public static class Debug

@@ -39,7 +39,6 @@ namespace UnityEngine.Networking
         internal readonly Queue<object> values = new Queue<object>();
         public void Write(NetworkInstanceId value) => values.Enqueue(value);
         public void Write(byte value) => values.Enqueue(value);
-        public void Write(GameObject value) => values.Enqueue(value);
         public void Write(Component value) => values.Enqueue(value ? value.gameObject : null);
     }
 

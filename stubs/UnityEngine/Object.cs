@@ -67,7 +67,6 @@ namespace UnityEngine
         private bool activeSelf = true;
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) { this.name = name; AddComponent<Transform>(); }
         internal GameObject(string name, bool inert) { this.name = name; this.inert = inert; AddComponent<Transform>(); }
 
@@ -232,7 +231,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag;
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
@@ -288,9 +286,6 @@ namespace UnityEngine
             get => rotation * Vector3.right;
             set => rotation = Quaternion.LookRotation(Vector3.Cross(value, Vector3.up), Vector3.up);
         }
-        public Vector3 up => rotation * Vector3.up;
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform newParent)
         {

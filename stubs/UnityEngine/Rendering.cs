@@ -24,7 +24,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public Material sharedMaterial;
-        public bool enabled = true;
         // Reading material gives the renderer its own copy, as Unity does.
         public Material material
         {
@@ -41,11 +40,10 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
     public class MeshFilter : Component { public Mesh sharedMesh; }
 
-    public class Collider : Component { public bool enabled = true; public bool isTrigger; }
+    public class Collider : Component { }
     public class SphereCollider : Collider { public float radius = 0.5f; }
-    public class CapsuleCollider : Collider { public float radius = 0.5f; public float height = 2f; }
+    public class CapsuleCollider : Collider { public float radius = 0.5f; }
     public class MeshCollider : Collider { public Mesh sharedMesh; }
-    public class Rigidbody : Component { public Vector3 velocity; }
     public class ConstantForce : Behaviour { public Vector3 force; }
     public class Collision { public Collider collider; }
 
@@ -61,7 +59,6 @@ namespace UnityEngine
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         public string playingState;
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => playingState = stateName;
     }
 }
