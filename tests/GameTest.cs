@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using BepInEx;
 using RoR2;
 using RoR2.ContentManagement;
 using TF2MedicMod;
@@ -23,7 +21,6 @@ namespace TF2MedicMod.Tests
         static GameTest()
         {
             NetworkServer.active = true;
-            Paths.ConfigPath = Path.Combine(Path.GetTempPath(), "TF2MedicModTests", Guid.NewGuid().ToString());
             new GameObject("BepInEx_Manager").AddComponent<TF2MedicPlugin>();
             ContentManager.LoadContent();
             Survivor = Array.Find(ContentManager.survivorDefs, s => s.bodyPrefab.GetComponent<CharacterBody>().baseNameToken == "SYTAVIO_TF2MEDIC_BODY_NAME");

@@ -26,7 +26,7 @@ namespace BepInEx
 
     public static class Paths
     {
-        public static string ConfigPath { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), "BepInEx", "config");
+        public static string ConfigPath { get; } = Path.Combine(Directory.GetCurrentDirectory(), "BepInEx", "config");
     }
 
     public abstract class BaseUnityPlugin : MonoBehaviour

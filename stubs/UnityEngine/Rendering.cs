@@ -57,7 +57,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        public string playingState;
+        private string playingState;
         public void SetFloat(string name, float value) => floats[name] = value;
         public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => playingState = stateName;
     }
