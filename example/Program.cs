@@ -121,6 +121,14 @@ var allyCollider = ally.GetComponent<CapsuleCollider>();
 locator.FindChild("ShieldDisableCollisions1").gameObject.SendMessage("OnTriggerEnter", allyCollider);
 Console.WriteLine($"  ally's collider ignores the shield's collisions: {Physics.GetIgnoreCollision(locator.FindChild("ShieldCollisions").GetComponent<MeshCollider>(), allyCollider)}");
 Engine.Step(605);
-Console.WriteLine($"  at 12.5 s the shield is {(shield ? "still up" : "gone")}; model shown: {locator.FindChild("ShieldModel").gameObject.activeInHierarchy}");
-Engine.Step(130);
+var shieldModel = locator.FindChild("ShieldModel").gameObject;
+int toggles = 0;
+bool wasShown = shieldModel.activeInHierarchy;
+for (int i = 0; i < 50; i++)
+{
+    Engine.Step(1);
+    if (shieldModel.activeInHierarchy != wasShown) { toggles++; wasShown = !wasShown; }
+}
+Console.WriteLine($"  fading from 12.5 s: the shield model blinked {toggles} times in the next second, shield {(shield ? "still up" : "gone")}");
+Engine.Step(80);
 Console.WriteLine($"  at 15 s the shield is {(shield ? "still up" : "gone")}");
