@@ -38,6 +38,7 @@ void Show(string label, CharacterBody b) => Console.WriteLine($"  {label,-7} hea
 void Charge() => Console.WriteLine($"  charge {medic.skillLocator.special.stock}");
 void Aim(CharacterBody target) => input.aimDirection = (target.corePosition - input.aimOrigin).normalized;
 void Hit(CharacterBody victim, float damage) => victim.healthComponent.TakeDamage(new DamageInfo { damage = damage, attacker = enemy.gameObject, position = victim.corePosition });
+void Press(ref InputBankTest.ButtonState button) { button.down = true; Engine.Step(1); button.down = false; }
 string Target() => medic.GetComponent<PatientTracker>().GetTrackingTarget() is HurtBox h && h ? h.healthComponent.gameObject.name : "none";
 
 Console.WriteLine("-- passives");
@@ -65,9 +66,7 @@ for (int second = 0; medic.skillLocator.special.stock < 100; second++)
 Show("ally", ally); Charge();
 
 Console.WriteLine("-- ubercharge while beaming the ally; the enemy hits both");
-input.skill4.down = true;
-Engine.Step(1);
-input.skill4.down = false;
+Press(ref input.skill4);
 Engine.Step(10);
 Hit(medic, 40); Hit(ally, 40);
 Show("medic", medic); Show("ally", ally); Charge();
@@ -83,9 +82,7 @@ input.skill1.down = false;
 Engine.Step(100);
 Hit(ally, 100);
 Show("ally", ally);
-input.skill2.down = true;
-Engine.Step(1);
-input.skill2.down = false;
+Press(ref input.skill2);
 Engine.Step(30);
 Show("ally", ally);
 
@@ -100,9 +97,7 @@ Show("enemy", enemy); Charge();
 Console.WriteLine("-- crossbow at the enemy");
 Engine.Step(50);
 Show("enemy", enemy);
-input.skill2.down = true;
-Engine.Step(1);
-input.skill2.down = false;
+Press(ref input.skill2);
 Engine.Step(30);
 Show("enemy", enemy);
 Console.WriteLine($"  effects: {string.Join(", ", EffectManager.spawnedEffects.Select(e => e.prefab.name))}");
@@ -111,9 +106,7 @@ Console.WriteLine("-- projectile shield, with the enemy standing in it");
 enemy.transform.position = medic.transform.position + new Vector3(0, -1.5f, 0);
 enemy.healthComponent.Heal(enemy.healthComponent.fullHealth, default);
 Show("enemy", enemy);
-input.skill3.down = true;
-Engine.Step(1);
-input.skill3.down = false;
+Press(ref input.skill3);
 for (int i = 0; i < 5; i++) { Engine.Step(5); Show("enemy", enemy); }
 var shield = medic.transform.Find("MedicShield(Clone)").gameObject;
 var locator = shield.GetComponent<ChildLocator>();

@@ -6,6 +6,16 @@ using Health = global::RoR2.HealthComponent;
 
 namespace On.RoR2
 {
+    internal static class Hook
+    {
+        // Wraps the game's own body in each handler in turn, so the last added runs outermost.
+        internal static TOrig Chain<THook, TOrig>(List<THook> hooks, TOrig orig, System.Func<THook, TOrig, TOrig> wrap)
+        {
+            foreach (var hook in hooks) orig = wrap(hook, orig);
+            return orig;
+        }
+    }
+
     public static class CharacterBody
     {
         public delegate void orig_Awake(Body self);
@@ -31,31 +41,16 @@ namespace On.RoR2
         public static event hook_OnBuffFirstStackGained OnBuffFirstStackGained { add => onBuffFirstStackGained.Add(value); remove => onBuffFirstStackGained.Remove(value); }
         public static event hook_OnBuffFinalStackLost OnBuffFinalStackLost { add => onBuffFinalStackLost.Add(value); remove => onBuffFinalStackLost.Remove(value); }
 
-        internal static void Run(List<hook_Awake> hooks, orig_Awake orig, Body self)
-        {
-            foreach (var hook in hooks) { var inner = orig; orig = s => hook(inner, s); }
-            orig(self);
-        }
-        internal static void Run(List<hook_FixedUpdate> hooks, orig_FixedUpdate orig, Body self)
-        {
-            foreach (var hook in hooks) { var inner = orig; orig = s => hook(inner, s); }
-            orig(self);
-        }
-        internal static void Run(List<hook_RecalculateStats> hooks, orig_RecalculateStats orig, Body self)
-        {
-            foreach (var hook in hooks) { var inner = orig; orig = s => hook(inner, s); }
-            orig(self);
-        }
-        internal static void Run(List<hook_OnBuffFirstStackGained> hooks, orig_OnBuffFirstStackGained orig, Body self, global::RoR2.BuffDef buffDef)
-        {
-            foreach (var hook in hooks) { var inner = orig; orig = (s, b) => hook(inner, s, b); }
-            orig(self, buffDef);
-        }
-        internal static void Run(List<hook_OnBuffFinalStackLost> hooks, orig_OnBuffFinalStackLost orig, Body self, global::RoR2.BuffDef buffDef)
-        {
-            foreach (var hook in hooks) { var inner = orig; orig = (s, b) => hook(inner, s, b); }
-            orig(self, buffDef);
-        }
+        internal static void Run(List<hook_Awake> hooks, orig_Awake orig, Body self) =>
+            Hook.Chain(hooks, orig, (hook, inner) => s => hook(inner, s))(self);
+        internal static void Run(List<hook_FixedUpdate> hooks, orig_FixedUpdate orig, Body self) =>
+            Hook.Chain(hooks, orig, (hook, inner) => s => hook(inner, s))(self);
+        internal static void Run(List<hook_RecalculateStats> hooks, orig_RecalculateStats orig, Body self) =>
+            Hook.Chain(hooks, orig, (hook, inner) => s => hook(inner, s))(self);
+        internal static void Run(List<hook_OnBuffFirstStackGained> hooks, orig_OnBuffFirstStackGained orig, Body self, global::RoR2.BuffDef buffDef) =>
+            Hook.Chain(hooks, orig, (hook, inner) => (s, b) => hook(inner, s, b))(self, buffDef);
+        internal static void Run(List<hook_OnBuffFinalStackLost> hooks, orig_OnBuffFinalStackLost orig, Body self, global::RoR2.BuffDef buffDef) =>
+            Hook.Chain(hooks, orig, (hook, inner) => (s, b) => hook(inner, s, b))(self, buffDef);
     }
 
     public static class CharacterModel
@@ -71,16 +66,10 @@ namespace On.RoR2
         public static event hook_Awake Awake { add => awake.Add(value); remove => awake.Remove(value); }
         public static event hook_UpdateOverlays UpdateOverlays { add => updateOverlays.Add(value); remove => updateOverlays.Remove(value); }
 
-        internal static void Run(List<hook_Awake> hooks, orig_Awake orig, Model self)
-        {
-            foreach (var hook in hooks) { var inner = orig; orig = s => hook(inner, s); }
-            orig(self);
-        }
-        internal static void Run(List<hook_UpdateOverlays> hooks, orig_UpdateOverlays orig, Model self)
-        {
-            foreach (var hook in hooks) { var inner = orig; orig = s => hook(inner, s); }
-            orig(self);
-        }
+        internal static void Run(List<hook_Awake> hooks, orig_Awake orig, Model self) =>
+            Hook.Chain(hooks, orig, (hook, inner) => s => hook(inner, s))(self);
+        internal static void Run(List<hook_UpdateOverlays> hooks, orig_UpdateOverlays orig, Model self) =>
+            Hook.Chain(hooks, orig, (hook, inner) => s => hook(inner, s))(self);
     }
 
     public static class HealthComponent
@@ -92,11 +81,8 @@ namespace On.RoR2
 
         public static event hook_TakeDamage TakeDamage { add => takeDamage.Add(value); remove => takeDamage.Remove(value); }
 
-        internal static void Run(List<hook_TakeDamage> hooks, orig_TakeDamage orig, Health self, global::RoR2.DamageInfo damageInfo)
-        {
-            foreach (var hook in hooks) { var inner = orig; orig = (s, d) => hook(inner, s, d); }
-            orig(self, damageInfo);
-        }
+        internal static void Run(List<hook_TakeDamage> hooks, orig_TakeDamage orig, Health self, global::RoR2.DamageInfo damageInfo) =>
+            Hook.Chain(hooks, orig, (hook, inner) => (s, d) => hook(inner, s, d))(self, damageInfo);
     }
 }
 

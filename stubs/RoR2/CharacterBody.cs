@@ -107,7 +107,6 @@ namespace RoR2
 
         public int GetBuffCount(BuffIndex buffType) => buffs.TryGetValue(buffType, out var count) ? count : 0;
         public int GetBuffCount(BuffDef buffDef) => buffDef ? GetBuffCount(buffDef.buffIndex) : 0;
-        public bool HasBuff(BuffIndex buffType) => GetBuffCount(buffType) > 0;
         public bool HasBuff(BuffDef buffDef) => GetBuffCount(buffDef) > 0;
 
         public void SetBuffCount(BuffIndex buffType, int newCount)

@@ -41,7 +41,7 @@ namespace UnityEngine
             switch (Path.GetExtension(words[0]))
             {
                 case ".mat": return new Material((Shader)null) { name = assetName };
-                case ".png": return wanted == typeof(Sprite) ? new Sprite { name = assetName, texture = new Texture2D { name = assetName } } : (Object)new Texture2D { name = assetName };
+                case ".png": return wanted == typeof(Sprite) ? new Sprite { name = assetName } : (Object)new Texture { name = assetName };
             }
             var root = new GameObject(assetName, true);
             AddComponents(root, words.Skip(1));

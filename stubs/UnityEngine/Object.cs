@@ -26,21 +26,15 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            if (original is GameObject go) return GameObject.CopyTree(go, parent, parent ? parent.position + go.transform.localPosition : go.transform.position, go.transform.rotation) as T;
-            if (original is Component c) return GameObject.CopyTree(c.gameObject, parent, c.transform.position, c.transform.rotation).GetComponent(c.GetType()) as T;
-            var copy = (T)original.MemberwiseClone();
-            copy.name = original.name + "(Clone)";
-            return copy;
+            var source = (original as GameObject).transform;
+            return Instantiate(original, parent ? parent.position + source.localPosition : source.position, source.rotation, parent);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Instantiate(original, position, rotation, null);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            var go = original as GameObject ?? (original as Component).gameObject;
-            var copy = GameObject.CopyTree(go, parent, position, rotation);
-            return original is GameObject ? copy as T : copy.GetComponent(original.GetType()) as T;
-        }
+        // Every caller copies a GameObject tree.
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
+            GameObject.CopyTree(original as GameObject, parent, position, rotation) as T;
 
         public static void Destroy(Object obj)
         {
@@ -106,13 +100,13 @@ namespace UnityEngine
         {
             c.destroyed = true;
             components.Remove(c);
-            if (c is Behaviour b && b.awoken) { if (b.enabled) Engine.Send(b, "OnDisable"); Engine.Send(b, "OnDestroy"); }
+            (c as Behaviour)?.Retire();
         }
 
         internal void DestroyTree()
         {
             foreach (Transform child in transform.children.ToArray()) child.gameObject.DestroyTree();
-            foreach (var c in components.ToArray()) if (c is Behaviour b && b.awoken) { if (b.enabled) Engine.Send(b, "OnDisable"); Engine.Send(b, "OnDestroy"); }
+            foreach (var c in components.ToArray()) (c as Behaviour)?.Retire();
             foreach (var c in components) c.destroyed = true;
             if (transform.parent) transform.parent.children.Remove(transform);
             destroyed = true;
@@ -252,6 +246,13 @@ namespace UnityEngine
                 _enabled = value;
                 if (awoken && gameObject.Live) Engine.Send(this, value ? "OnEnable" : "OnDisable");
             }
+        }
+
+        internal void Retire()
+        {
+            if (!awoken) return;
+            if (enabled) Engine.Send(this, "OnDisable");
+            Engine.Send(this, "OnDestroy");
         }
 
         internal void Wake()

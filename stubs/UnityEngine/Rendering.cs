@@ -7,8 +7,7 @@ namespace UnityEngine
 
     public class Shader : Object { }
     public class Texture : Object { }
-    public class Texture2D : Texture { }
-    public class Sprite : Object { public Texture texture; }
+    public class Sprite : Object { }
     public class Mesh : Object { }
 
     public class Material : Object
@@ -45,7 +44,7 @@ namespace UnityEngine
     public class CapsuleCollider : Collider { public float radius = 0.5f; }
     public class MeshCollider : Collider { public Mesh sharedMesh; }
     public class ConstantForce : Behaviour { public Vector3 force; }
-    public class Collision { public Collider collider; }
+    public class Collision { }
 
     public class ParticleSystem : Component
     {
