@@ -248,9 +248,9 @@ namespace TF2MedicMod
                 {
                     int debuffCount = self.body.GetBuffCount(Buffs.experimentalTreatmentDebuff);
                     float damageMultiplier = self.fullHealth - self.health;
-                    // Blast damage is 1% of missing health per stack. For example, 3 stacks on a
-                    // target missing 400 health deal 3 * 400 / 100 = 12 damage.
-                    float actualDamageMultiplier = debuffCount * 1f * (damageMultiplier / 100f);
+                    // Blast damage is 2% of missing health per stack. For example, 3 stacks on a
+                    // target missing 400 health deal 3 * 2 * 400 / 100 = 24 damage.
+                    float actualDamageMultiplier = debuffCount * 2f * (damageMultiplier / 100f);
                     BlastAttack blastAttack = new BlastAttack
                     {
                         attacker = damageInfo.attacker.gameObject,

@@ -59,9 +59,9 @@ namespace TF2MedicMod.Tests
             NetworkingHelpers.ApplyBuff(enemy, Buffs.experimentalTreatmentDebuff.buffIndex, 3, -1f);
             Shoot(medic, enemy, 14);
             Assert.Equal(1, Played("CrossbowHitEnemy"));
-            // Blast 3 x 60 missing / 100 = 1.8, then the bolt 12 x Lerp(1, 10, 0.2) = 33.6.
-            Assert.InRange(enemy.healthComponent.health, 50f - 35.4f, 50f - 35.4f + 0.4f);
-            Assert.InRange(nearby.healthComponent.health, 108.2f - 0.01f, 108.2f + 0.4f);
+            // Blast 3 x 2 x 60 missing / 100 = 3.6, then the bolt 12 x Lerp(1, 10, 0.2) = 33.6.
+            Assert.InRange(enemy.healthComponent.health, 50f - 37.2f, 50f - 37.2f + 0.4f);
+            Assert.InRange(nearby.healthComponent.health, 106.4f - 0.01f, 106.4f + 0.4f);
             Assert.Equal(110f, ally.healthComponent.health);
             Assert.Equal(0, enemy.GetBuffCount(Buffs.experimentalTreatmentDebuff));
             Assert.Contains(EffectManager.spawnedEffects, e => e.prefab == HealthComponent.AssetReferences.pulverizedEffectPrefab);

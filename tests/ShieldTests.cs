@@ -4,6 +4,7 @@ using EntityStates;
 using RoR2;
 using TF2MedicMod.Content.Controllers;
 using TF2MedicMod.Modules;
+using TF2MedicMod.SkillStates;
 using UnityEngine;
 using Xunit;
 
@@ -58,6 +59,16 @@ namespace TF2MedicMod.Tests
             Engine.Step(10);
             Assert.False(shield);
             Assert.IsType<Idle>(EntityStateMachine.FindByCustomName(medic.gameObject, "Weapon").state);
+        }
+
+        [Fact]
+        public void CrossbowInterruptingTheShieldIsNotCutShort()
+        {
+            var medic = SpawnMedic(Vector3.zero);
+            RaiseShield(medic);
+            Press(ref medic.inputBank.skill2);
+            Engine.Step(1);
+            Assert.IsType<CrossbowShoot>(EntityStateMachine.FindByCustomName(medic.gameObject, "Weapon").state);
         }
 
         [Fact]

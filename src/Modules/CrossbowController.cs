@@ -141,14 +141,12 @@ namespace TF2MedicMod.Modules
         [ClientRpc]
         private void RpcPlayHitSound(GameObject victimobj)
         {
-            if(NetworkServer.active)
-                Util.PlaySound("CrossbowHitEnemy", victimobj);
+            Util.PlaySound("CrossbowHitEnemy", victimobj);
         }
         [ClientRpc]
         private void RpcPlayHealSound(GameObject victimobj)
         {
-            if (NetworkServer.active)
-                Util.PlaySound("CrossbowHitAlly", victimobj);
+            Util.PlaySound("CrossbowHitAlly", victimobj);
         }
     }
 }

@@ -154,7 +154,6 @@ namespace TF2MedicMod.SkillStates
                 Destroy(shieldInstance);
             }
 
-            outer.SetNextStateToMain();
             base.OnExit();
         }
 

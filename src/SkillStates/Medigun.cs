@@ -177,7 +177,7 @@ namespace TF2MedicMod.SkillStates
 		{
 			if (beamController)
 			{
-				if (!NetworkServer.active)
+				if (NetworkServer.active)
 				{
 					beamController.BreakServer();
 				}

@@ -104,7 +104,6 @@ namespace TF2MedicMod.Content.Controllers
 
         }
 
-        [ClientRpc]
         public GameObject RpcSpawnMedicShield(GameObject prefab, Vector3 spawnPos, Transform t)
         {
             var spawnedObject = Instantiate(prefab, spawnPos, Quaternion.identity, t);
