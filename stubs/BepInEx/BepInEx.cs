@@ -85,7 +85,7 @@ namespace BepInEx.Configuration
         {
             if (entries.TryGetValue((section, key), out var existing)) return (ConfigEntry<T>)existing;
             var value = fileValues.TryGetValue((section, key), out var text) ? (T)Convert.ChangeType(text, typeof(T)) : defaultValue;
-            var entry = new ConfigEntry<T>(this, section, key, value, description);
+            var entry = new ConfigEntry<T>(this, section, key, value);
             entries[(section, key)] = entry;
             fileValues[(section, key)] = value.ToString();
             Save();
@@ -117,11 +117,10 @@ namespace BepInEx.Configuration
         private readonly ConfigFile file;
         private readonly string section, key;
         private T value;
-        public string Description { get; }
 
-        internal ConfigEntry(ConfigFile file, string section, string key, T value, string description)
+        internal ConfigEntry(ConfigFile file, string section, string key, T value)
         {
-            this.file = file; this.section = section; this.key = key; this.value = value; Description = description;
+            this.file = file; this.section = section; this.key = key; this.value = value;
         }
 
         public T Value

@@ -343,7 +343,7 @@ namespace RoR2
     [Flags]
     public enum DamageType : uint { Generic = 0 }
     public enum DamageColorIndex { Default, Poison, Bleed, Heal, CritHeal, DeathMark }
-    public struct ProcChainMask { public uint mask; }
+    public struct ProcChainMask { }
 
     public class DamageInfo
     {

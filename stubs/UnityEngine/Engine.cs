@@ -16,7 +16,6 @@ namespace UnityEngine
         {
             for (int i = 0; i < fixedSteps; i++)
             {
-                Time.fixedTime += Time.fixedDeltaTime;
                 foreach (var b in Running()) if (!b.started && !b.destroyed) { b.started = true; Send(b, "Start"); }
                 foreach (var b in Running()) if (!b.destroyed && b.gameObject.Live) Send(b, "FixedUpdate");
                 live.RemoveAll(b => b.destroyed);
@@ -44,7 +43,6 @@ namespace UnityEngine
     {
         public static float fixedDeltaTime = 0.02f;
         public static float deltaTime => fixedDeltaTime;
-        public static float fixedTime;
     }
 
     public static class Debug

@@ -70,7 +70,7 @@ namespace UnityEngine.Rendering
 // The namespaces below are named in using directives only; each gets one small type.
 namespace UnityEngine.UI
 {
-    public class Image : Behaviour { public Sprite sprite; }
+    public class Image : Behaviour { }
 }
 
 namespace UnityEngine.Events
