@@ -60,23 +60,22 @@ namespace TF2MedicMod.Content.Controllers
                 return;
             }
 
-            // num is missing health. num2 is the heal: the larger of half the doctor's damage or
-            // 1% of the patient's max health, doubled out of danger. num3 is the part past full
-            // health, and it becomes barrier. Example: damage 12 and max health 110 give max(6,
-            // 1.1) = 6, doubled to 12. With 4 missing, 8 goes to barrier if barrier is under half
-            // of full barrier.
-            float num = patient.healthComponent.fullHealth - patient.healthComponent.health;
-            float num2 = Mathf.Max(doctor.damage * 0.5f, patient.healthComponent.body.maxHealth * 0.01f);
+            // The heal is the larger of half the doctor's damage or 1% of the patient's max
+            // health, doubled out of danger. The part past full health becomes barrier. Example:
+            // damage 12 and max health 110 give max(6, 1.1) = 6, doubled to 12. With 4 missing, 8
+            // goes to barrier if barrier is under half of full barrier.
+            float missingHealth = patient.healthComponent.fullHealth - patient.healthComponent.health;
+            float healAmount = Mathf.Max(doctor.damage * 0.5f, patient.healthComponent.body.maxHealth * 0.01f);
             if (patient.healthComponent.body && patient.healthComponent.body.outOfDanger)
             {
-                num2 *= 2f;
+                healAmount *= 2f;
             }
 
-            float num3 = Mathf.Clamp(num2 - num, 0f, patient.healthComponent.fullHealth);
-            patient.healthComponent.Heal(num2, default(ProcChainMask), true);
-            if (num3 > 0f && patient.healthComponent.barrier < patient.healthComponent.fullBarrier * 0.5f)
+            float overheal = Mathf.Clamp(healAmount - missingHealth, 0f, patient.healthComponent.fullHealth);
+            patient.healthComponent.Heal(healAmount, default(ProcChainMask), true);
+            if (overheal > 0f && patient.healthComponent.barrier < patient.healthComponent.fullBarrier * 0.5f)
             {
-                patient.healthComponent.AddBarrier(num3);
+                patient.healthComponent.AddBarrier(overheal);
             }
         }
 
@@ -112,7 +111,7 @@ namespace TF2MedicMod.Content.Controllers
             {
                 // Each tick sets the debuff count to current stacks plus one, so stacks grow by
                 // one per hit. Duration is passed as -1.
-                NetworkingHelpers.ApplyBuff(patient.healthComponent.body, (BuffIndex)Buffs.experimentalTreatmentDebuff.buffIndex, (int)(patient.healthComponent.body.GetBuffCount((BuffIndex)Buffs.experimentalTreatmentDebuff.buffIndex) + 1), -1f);
+                NetworkingHelpers.ApplyBuff(patient.healthComponent.body, Buffs.experimentalTreatmentDebuff.buffIndex, patient.healthComponent.body.GetBuffCount(Buffs.experimentalTreatmentDebuff.buffIndex) + 1, -1f);
             }
         }
     }

@@ -30,7 +30,7 @@ namespace TF2MedicMod.Content.Controllers
             // give a second tier.
             if (this.mybody && !mybody.HasBuff(Buffs.lightCombatHealBuff) && !mybody.HasBuff(Buffs.mediumCombatHealBuff) && !mybody.HasBuff(Buffs.heavyCombatHealBuff)) //A "hack" so the stuff doesnt miss states
 			{
-                NetworkingHelpers.ApplyBuff(this.mybody, (BuffIndex)Buffs.lightCombatHealBuff.buffIndex, 1, -1f);
+                NetworkingHelpers.ApplyBuff(this.mybody, Buffs.lightCombatHealBuff.buffIndex, 1, -1f);
             }
             buffStopwatch = 0f;
         }
@@ -56,13 +56,13 @@ namespace TF2MedicMod.Content.Controllers
 				{
                     // Count 0 removes the old tier before the next is added, so exactly one tier
                     // stays active.
-                    NetworkingHelpers.ApplyBuff(mybody, (BuffIndex)Buffs.lightCombatHealBuff.buffIndex, 0, -1f);
-                    NetworkingHelpers.ApplyBuff(mybody, (BuffIndex)Buffs.mediumCombatHealBuff.buffIndex, 1, -1f);
+                    NetworkingHelpers.ApplyBuff(mybody, Buffs.lightCombatHealBuff.buffIndex, 0, -1f);
+                    NetworkingHelpers.ApplyBuff(mybody, Buffs.mediumCombatHealBuff.buffIndex, 1, -1f);
                 }
                 else if (mybody.HasBuff(Buffs.mediumCombatHealBuff))
                 {
-                    NetworkingHelpers.ApplyBuff(mybody, (BuffIndex)Buffs.mediumCombatHealBuff.buffIndex, 0, -1f);
-                    NetworkingHelpers.ApplyBuff(mybody, (BuffIndex)Buffs.heavyCombatHealBuff.buffIndex, 1, -1f);
+                    NetworkingHelpers.ApplyBuff(mybody, Buffs.mediumCombatHealBuff.buffIndex, 0, -1f);
+                    NetworkingHelpers.ApplyBuff(mybody, Buffs.heavyCombatHealBuff.buffIndex, 1, -1f);
                 }
             }
 		}
@@ -78,13 +78,13 @@ namespace TF2MedicMod.Content.Controllers
             {
                 if (mybody.HasBuff(Buffs.mediumCombatHealBuff))
                 {
-                    NetworkingHelpers.ApplyBuff(mybody, (BuffIndex)Buffs.mediumCombatHealBuff.buffIndex, 0, -1f);
-                    NetworkingHelpers.ApplyBuff(mybody, (BuffIndex)Buffs.lightCombatHealBuff.buffIndex, 1, -1f);
+                    NetworkingHelpers.ApplyBuff(mybody, Buffs.mediumCombatHealBuff.buffIndex, 0, -1f);
+                    NetworkingHelpers.ApplyBuff(mybody, Buffs.lightCombatHealBuff.buffIndex, 1, -1f);
                 }
                 else if (mybody.HasBuff(Buffs.heavyCombatHealBuff))
                 {
-                    NetworkingHelpers.ApplyBuff(mybody, (BuffIndex)Buffs.heavyCombatHealBuff.buffIndex, 0, -1f);
-                    NetworkingHelpers.ApplyBuff(mybody, (BuffIndex)Buffs.lightCombatHealBuff.buffIndex, 1, -1f);
+                    NetworkingHelpers.ApplyBuff(mybody, Buffs.heavyCombatHealBuff.buffIndex, 0, -1f);
+                    NetworkingHelpers.ApplyBuff(mybody, Buffs.lightCombatHealBuff.buffIndex, 1, -1f);
                 }
             }
         }
