@@ -72,14 +72,14 @@ namespace TF2MedicMod.Modules
 
             boltPrefab.GetComponent<AkEvent>().data = null;
 
-            var bollController = boltPrefab.GetComponent<ProjectileController>();
+            var boltController = boltPrefab.GetComponent<ProjectileController>();
             // The cloned ghost is kept unless the bundle holds this asset.
             if (Assets.mainAssetBundle.LoadAsset<GameObject>("CrossbowBoltForwardProj") != null)
             {
-                bollController.ghostPrefab = CreateGhostPrefab("CrossbowBoltForwardProj");
+                boltController.ghostPrefab = CreateGhostPrefab("CrossbowBoltForwardProj");
                 // CreateGhostPrefab returns the loaded asset itself rather than a copy, so this
                 // scale is applied to that asset.
-                bollController.ghostPrefab.transform.localScale *= 4;
+                boltController.ghostPrefab.transform.localScale *= 4;
             }
         }
 
@@ -126,13 +126,13 @@ namespace TF2MedicMod.Modules
 
             // A temporary sphere only supplies its mesh to the shield collider. The primitive is
             // destroyed, but the mesh reference it gave stays set.
-            var fakeColllider = GameObject.CreatePrimitive(PrimitiveType.Sphere);
-            fakeColllider.layer = 12;
+            var fakeCollider = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+            fakeCollider.layer = 12;
 
-            fakeColllider.transform.SetParent(shieldCollisions.transform);
-            Mesh fakeMesh = fakeColllider.GetComponent<MeshFilter>().sharedMesh;
+            fakeCollider.transform.SetParent(shieldCollisions.transform);
+            Mesh fakeMesh = fakeCollider.GetComponent<MeshFilter>().sharedMesh;
             collisionMesh.sharedMesh = fakeMesh;
-            UnityEngine.Object.Destroy(fakeColllider);
+            UnityEngine.Object.Destroy(fakeCollider);
             shieldCollisions.layer = 12;
 
             var disableCollisions = childlocator.FindChild("ShieldDisableCollisions1").gameObject;
@@ -177,20 +177,18 @@ namespace TF2MedicMod.Modules
         /// </summary>
         private static GameObject CreateGhostPrefab(string ghostName)
         {
-            var ghostAssetBundle = Assets.mainAssetBundle.LoadAsset<GameObject>(ghostName);
-            if (!ghostAssetBundle.GetComponent<NetworkIdentity>()) ghostAssetBundle.AddComponent<NetworkIdentity>();
-            if (!ghostAssetBundle.GetComponent<ProjectileGhostController>()) ghostAssetBundle.AddComponent<ProjectileGhostController>();
+            var ghostPrefab = Assets.mainAssetBundle.LoadAsset<GameObject>(ghostName);
+            if (!ghostPrefab.GetComponent<NetworkIdentity>()) ghostPrefab.AddComponent<NetworkIdentity>();
+            if (!ghostPrefab.GetComponent<ProjectileGhostController>()) ghostPrefab.AddComponent<ProjectileGhostController>();
 
-            Assets.ConvertAllRenderersToHopooShader(ghostAssetBundle);
+            Assets.ConvertAllRenderersToHopooShader(ghostPrefab);
 
-            return ghostAssetBundle;
+            return ghostPrefab;
         }
 
         private static GameObject CloneProjectilePrefab(string prefabName, string newPrefabName)
         {
-            GameObject newPrefab = PrefabAPI.InstantiateClone(LegacyResourcesAPI.Load<GameObject>("Prefabs/Projectiles/" + prefabName), newPrefabName);
-            
-            return newPrefab;
+            return PrefabAPI.InstantiateClone(LegacyResourcesAPI.Load<GameObject>("Prefabs/Projectiles/" + prefabName), newPrefabName);
         }
     }
 }
