@@ -119,14 +119,12 @@ namespace TF2MedicMod.Modules
                                     procCoefficient = Mathf.Lerp(1, 5, Mathf.InverseLerp(0, maxDistance, Mathf.Clamp(distance, 0, maxDistance)))
                                 };
 
-                                var newInfo = dmgInfo;
-
-                                R2API.DamageAPI.AddModdedDamageType(newInfo, TF2MedicPlugin.CrossbowHit);
+                                R2API.DamageAPI.AddModdedDamageType(dmgInfo, TF2MedicPlugin.CrossbowHit);
 
                                 RpcPlayHitSound(victim);
-                                victimHealthComponent.TakeDamage(newInfo);
+                                victimHealthComponent.TakeDamage(dmgInfo);
                                 // Hands the hit to on-hit item effects using the same damage info.
-                                GlobalEventManager.instance.OnHitEnemy(newInfo, victimbody.gameObject);
+                                GlobalEventManager.instance.OnHitEnemy(dmgInfo, victimbody.gameObject);
                             }
 
                             // Set after either branch, so a stuck bolt never heals or damages a

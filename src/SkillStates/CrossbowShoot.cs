@@ -75,8 +75,7 @@ namespace TF2MedicMod.SkillStates
                 if (base.isAuthority)
                 {
                     Ray ray = base.GetAimRay();
-                    GameObject medkitPrefab = Projectiles.boltPrefab;
-                    ProjectileManager.instance.FireProjectile(medkitPrefab,
+                    ProjectileManager.instance.FireProjectile(Projectiles.boltPrefab,
                         ray.origin,
                         Util.QuaternionSafeLookRotation(ray.direction),
                         base.gameObject,

@@ -61,7 +61,7 @@ namespace TF2MedicMod.SkillStates
             {
                 // Picks the hitbox group whose name matches hitboxName; it stays null when there
                 // is no model.
-                hitBoxGroup = Array.Find<HitBoxGroup>(modelTransform.GetComponents<HitBoxGroup>(), (HitBoxGroup element) => element.groupName == this.hitboxName);
+                hitBoxGroup = Array.Find(modelTransform.GetComponents<HitBoxGroup>(), element => element.groupName == this.hitboxName);
             }
 
             this.attack = new OverlapAttack();
@@ -97,8 +97,7 @@ namespace TF2MedicMod.SkillStates
                     Ray aimRay = GetAimRay();
 
                     Util.PlaySound("MedigunShieldDeployed", this.gameObject);
-                    GameObject prefab = Projectiles.medicShieldPrefab;
-                    ProjectileManager.instance.FireProjectile(prefab, aimRay.origin, Util.QuaternionSafeLookRotation(aimRay.direction), this.gameObject, 0f, 0f, false, DamageColorIndex.Default, null, 0f);
+                    ProjectileManager.instance.FireProjectile(Projectiles.medicShieldPrefab, aimRay.origin, Util.QuaternionSafeLookRotation(aimRay.direction), this.gameObject, 0f, 0f, false, DamageColorIndex.Default, null, 0f);
                 }
 
             }

@@ -20,7 +20,7 @@ namespace TF2MedicMod.Content.Controllers
         private void Start()
         {
             // The trail is parented to this object, so it follows it and is destroyed with it.
-            var x = Instantiate(healTrailPrefab, base.gameObject.transform);
+            Instantiate(healTrailPrefab, base.gameObject.transform);
         }
 
         private void FixedUpdate()
