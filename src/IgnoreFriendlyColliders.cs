@@ -30,9 +30,6 @@ namespace TF2MedicMod
             //Ignore collisions with any friendly overheal effect that gets between us and the ally.
             if (trigger)
             {
-                var currentPos = transform.position;
-                var otherPos = other.transform.position;
-
                 // Needs colliderToIgnore to be assigned before any object enters the trigger.
                 Physics.IgnoreCollision(colliderToIgnore, other);
 

@@ -82,7 +82,6 @@ namespace TF2MedicMod
                 // Subtracts the interval instead of zeroing it, so leftover time carries over and
                 // the search rate stays steady.
                 trackerUpdateStopwatch -= 1f / trackerUpdateFrequency;
-                HurtBox currentTarget = trackingTarget;
                 Ray aimRay = new Ray(inputBank.aimOrigin, inputBank.aimDirection);
                 SearchForTarget(aimRay);
                 if (trackingTarget)

@@ -39,9 +39,6 @@ namespace TF2MedicMod.Modules
 
         internal static void Initialize()
         {
-            bool flag = false;
-
-
             // The bundle must be loaded before PopulateAssets, which only checks that it exists.
             LoadAssetBundle();
             LoadSoundbank();
