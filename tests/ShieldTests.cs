@@ -109,7 +109,7 @@ namespace TF2MedicMod.Tests
             var medic = SpawnMedic(Vector3.zero);
             Engine.Step(1);
             var controller = medic.GetComponent<MedicShieldController>();
-            var shield = Track(controller.RpcSpawnMedicShield(Projectiles.medicShieldPrefab, medic.transform.position, null));
+            var shield = Track(controller.SpawnMedicShield(Projectiles.medicShieldPrefab, medic.transform.position, null));
             Assert.Equal(medic.gameObject, shield.GetComponent<GenericOwnership>().ownerObject);
             Assert.Equal(medic.transform, shield.transform.parent);
             Assert.Equal(new Vector3(0, -0.5f, 0), shield.transform.position);

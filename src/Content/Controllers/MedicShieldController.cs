@@ -104,7 +104,7 @@ namespace TF2MedicMod.Content.Controllers
 
         }
 
-        public GameObject RpcSpawnMedicShield(GameObject prefab, Vector3 spawnPos, Transform t)
+        public GameObject SpawnMedicShield(GameObject prefab, Vector3 spawnPos, Transform t)
         {
             var spawnedObject = Instantiate(prefab, spawnPos, Quaternion.identity, t);
             // Ownership is assigned before the object is spawned on the network.
