@@ -78,7 +78,7 @@ namespace TF2MedicMod.SkillStates
 			medigunNozzle = base.characterBody.modelLocator.modelTransform.gameObject.GetComponent<CharacterModel>().childLocator.FindChildGameObject("MedibeamOrigin");
 			// Searches once on entry so a target in the crosshair gets the beam on the first frame
 			// rather than the first FixedUpdate.
-			RpcAttemptSearch(GetAimRay());
+			AttemptSearch(GetAimRay());
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace TF2MedicMod.SkillStates
 
 			// Runs on every instance, not only the authority, so each side keeps its own target
 			// and beam in step.
-			RpcUpdateHealTarget(base.characterBody, GetAimRay());
+			UpdateHealTarget(base.characterBody, GetAimRay());
 
 			if (base.isAuthority)
             {
@@ -126,7 +126,7 @@ namespace TF2MedicMod.SkillStates
 		{
 			// Tears down the beam and clears the healing buff before the attachment holding the
 			// beam is destroyed.
-			RpcDestroyBeam();
+			DestroyBeam();
 			if (bodyAttachment)
             {
 				Destroy(bodyAttachment.gameObject);
@@ -138,9 +138,9 @@ namespace TF2MedicMod.SkillStates
 		/// <summary>
 		/// Server only: replaces any previous attachment so at most one exists, then parents the
 		/// heal beam to it. healRate is 0 because healing and harm come from the tick in
-		/// RpcUpdateHealTarget, not from the beam itself.
+		/// UpdateHealTarget, not from the beam itself.
 		/// </summary>
-		public void RpcSetBeamObjects(HurtBox patient, CharacterBody doctor)
+		public void SetBeamObjects(HurtBox patient, CharacterBody doctor)
 		{
 			if (NetworkServer.active)
 			{
@@ -173,7 +173,7 @@ namespace TF2MedicMod.SkillStates
 				}
 			}
 		}
-		public void RpcDestroyBeam()
+		public void DestroyBeam()
 		{
 			if (beamController)
 			{
@@ -205,11 +205,11 @@ namespace TF2MedicMod.SkillStates
 		/// Order matters: search when empty, drop a target that is dead or out of range, then tick
 		/// on whatever remains.
 		/// </summary>
-		public void RpcUpdateHealTarget(CharacterBody doctor, Ray aimRay)
+		public void UpdateHealTarget(CharacterBody doctor, Ray aimRay)
 		{
 			if (!currentTarget)
             {
-				RpcAttemptSearch(aimRay);
+				AttemptSearch(aimRay);
 
 			}
 			// A held target is released beyond twice maxDistance (70 units), so a locked beam
@@ -217,7 +217,7 @@ namespace TF2MedicMod.SkillStates
 			if (currentTarget && (OutOfRange(currentTarget) || !currentTarget.healthComponent.alive))
 			{
 				
-				RpcDestroyBeam();
+				DestroyBeam();
 				if (doctor.HasBuff(Buffs.isHealingOtherBuff))
 				{
 					NetworkingHelpers.ApplyBuff(doctor, Buffs.isHealingOtherBuff.buffIndex, 0, -1f);
@@ -227,7 +227,7 @@ namespace TF2MedicMod.SkillStates
 			{
 				if (!medibeamObject)
                 {
-					RpcSetBeamObjects(currentTarget, doctor);
+					SetBeamObjects(currentTarget, doctor);
 				}
 
 				if (medibeamObject && doctor.modelLocator.modelTransform.gameObject.GetComponent<CharacterModel>().childLocator.FindChildGameObject("MedibeamOrigin"))
@@ -296,7 +296,7 @@ namespace TF2MedicMod.SkillStates
 				
 			}
 		}
-		public HurtBox RpcGetCurrentTarget()
+		public HurtBox GetCurrentTarget()
         {
 			return currentTarget;
         }
@@ -318,15 +318,15 @@ namespace TF2MedicMod.SkillStates
 			search.RefreshCandidates();
 			search.FilterOutGameObject(gameObject);
 
-			return search.GetResults().FirstOrDefault<HurtBox>();
+			return search.GetResults().FirstOrDefault();
 		}
-		public void RpcAttemptSearch(Ray aimRay)
+		public void AttemptSearch(Ray aimRay)
         {
 			currentTarget = FindPatient(aimRay);
 			if (currentTarget)
 			{
 				Util.PlaySound("MedigunHeal", this.gameObject);
-				RpcSetBeamObjects(currentTarget, base.characterBody);
+				SetBeamObjects(currentTarget, base.characterBody);
 			}
 
 		}
@@ -358,11 +358,10 @@ namespace TF2MedicMod.SkillStates
 		public override void OnDeserialize(NetworkReader reader)
         {
 			base.OnDeserialize(reader);
-			HurtBoxReference hurtBoxReference;
-			hurtBoxReference = default(HurtBoxReference);
+			HurtBoxReference hurtBoxReference = default(HurtBoxReference);
 			hurtBoxReference.Read(reader);
-			GameObject gameObject = hurtBoxReference.ResolveGameObject();
-			this.currentTarget = ((gameObject != null) ? gameObject.GetComponent<HurtBox>() : null);
+			GameObject targetObject = hurtBoxReference.ResolveGameObject();
+			this.currentTarget = targetObject != null ? targetObject.GetComponent<HurtBox>() : null;
 		}
 	}
 }
