@@ -42,10 +42,8 @@ namespace TF2MedicMod.Modules
             // The three regen tiers share one icon and are told apart by colour.
             var combatBuffIcon = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<BuffDef>("RoR2/Base/Croco/bdCrocoRegen.asset").WaitForCompletion().iconSprite;
             lightCombatHealBuff = AddNewBuff("LightOutOfCombatBuff", combatBuffIcon, Color.gray, false, false);
-            var combatBuffIcon2 = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<BuffDef>("RoR2/Base/Croco/bdCrocoRegen.asset").WaitForCompletion().iconSprite;
-            mediumCombatHealBuff = AddNewBuff("MediumOutOfCombatBuff", combatBuffIcon2, Color.yellow, false, false);
-            var combatBuffIcon3 = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<BuffDef>("RoR2/Base/Croco/bdCrocoRegen.asset").WaitForCompletion().iconSprite;
-            heavyCombatHealBuff = AddNewBuff("HeavyOutOfCombatBuff", combatBuffIcon3, Color.green, false, false);
+            mediumCombatHealBuff = AddNewBuff("MediumOutOfCombatBuff", combatBuffIcon, Color.yellow, false, false);
+            heavyCombatHealBuff = AddNewBuff("HeavyOutOfCombatBuff", combatBuffIcon, Color.green, false, false);
 
             var healingBuffIcon = UnityEngine.AddressableAssets.Addressables.LoadAssetAsync<BuffDef>("RoR2/Junk/Common/bdBodyArmor.asset").WaitForCompletion().iconSprite;
             isHealingOtherBuff = AddNewBuff("IsHealingOtherBuff", healingBuffIcon, Color.green, false, false);
